@@ -240,9 +240,8 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             server_msg = "Cannot Delete " + HttpUtility.JavaScriptStringEncode(msg) + " Because It is in used";
         show_msg = ("<script language=\"javascript\">alert('" + server_msg + "'); </script>");
         ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", show_msg, false);
-        // Passes an empty sort expression, so the order read here is not applied. The read still
-        // flips the stored direction.
-        BindDeptList("", sortOrder);
+        // Keeps the order last chosen from a column header, without flipping it.
+        BindDeptList(Convert.ToString(ViewState["sortExp"]), ViewState["sortOrder"].ToString());
     }
     #endregion
 
@@ -275,7 +274,8 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
     protected void gdvDepts_Sorting(object sender, GridViewSortEventArgs e)
     {
         // Reading sortOrder flips the direction, so clicking the same header again reverses the
-        // order.
+        // order. The column is kept for the rebinds that follow.
+        ViewState["sortExp"] = e.SortExpression;
         BindDeptList(e.SortExpression, sortOrder);
     }
     #endregion
@@ -285,7 +285,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
     {
         // Set before rebinding so the grid binds straight onto the new page.
         gdvDepts.PageIndex = e.NewPageIndex;
-        BindDeptList("", sortOrder);
+        BindDeptList(Convert.ToString(ViewState["sortExp"]), ViewState["sortOrder"].ToString());
 
     }
     #endregion
@@ -410,7 +410,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                 server_msg = "Record Saved Successfully. ";
                 show_msg = ("<script language=\"javascript\">alert('" + server_msg + "'); </script>");
                 ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", show_msg, false);
-                BindDeptList("", sortOrder);
+                BindDeptList(Convert.ToString(ViewState["sortExp"]), ViewState["sortOrder"].ToString());
             }
             else if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() == "2")
             {
@@ -499,7 +499,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                 server_msg = "Record Updated Successfully. ";
                 show_msg = ("<script language=\"javascript\">alert('" + server_msg + "'); </script>");
                 ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", show_msg, false);
-                BindDeptList("", sortOrder);
+                BindDeptList(Convert.ToString(ViewState["sortExp"]), ViewState["sortOrder"].ToString());
 
             }
             btnUpdateCancel.Style.Add("Display", "");

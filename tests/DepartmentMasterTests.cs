@@ -128,6 +128,12 @@ public class DepartmentMasterTests
         Assert.Equal(10, Rows().Count);
         await PostBack("__EVENTTARGET", "gdvDepts", "__EVENTARGUMENT", "Page$2");
         Assert.Equal(new[] { "D11", "D12" }, Names());
+        // A sorted grid pages in its order, and the next header click still reverses it.
+        await PostBack("__EVENTTARGET", "gdvDepts", "__EVENTARGUMENT", "Sort$DeptNm");
+        await PostBack("__EVENTTARGET", "gdvDepts", "__EVENTARGUMENT", "Page$1");
+        Assert.Equal("D12", Names()[0]);
+        await PostBack("__EVENTTARGET", "gdvDepts", "__EVENTARGUMENT", "Sort$DeptNm");
+        Assert.Equal("D01", Names()[0]);
     }
 
     [Fact]
