@@ -427,19 +427,17 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             btnSaveDept.Style.Add("Display", "");
             #endregion
 
-
-
-
+            // Emptied after any result; a failed save keeps what was typed.
+            txtDept.Text = string.Empty;
+            txtDescription.Text = string.Empty;
         }
         catch (Exception ex)
         {
-
+            ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", "<script language=\"javascript\">alert('Error In Saving Record.'); </script>", false);
         }
         finally
         {
-            // Runs on success, duplicate and error alike, so the form always comes back empty.
-            txtDept.Text = string.Empty;
-            txtDescription.Text = string.Empty;
+            dbobj.dbManager.Dispose();
         }
     }
     #endregion
@@ -504,16 +502,18 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             }
             btnUpdateCancel.Style.Add("Display", "");
             btnUpdateDept.Style.Add("Display", "");
+            // Emptied after any result; a failed update keeps what was typed in the popup.
+            txtUpdateDept.Text = string.Empty;
+            txtUpdateDesc.Text = string.Empty;
         }
         catch (Exception ex)
         {
-
+            ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", "<script language=\"javascript\">alert('Error In Updating Record.'); </script>", false);
+            mdlPopupUpdateDept.Show();
         }
         finally
         {
-            // Always empties the popup fields, even when the update did not go through.
-            txtUpdateDept.Text = string.Empty;
-            txtUpdateDesc.Text = string.Empty;
+            dbobj.dbManager.Dispose();
         }
     }
 

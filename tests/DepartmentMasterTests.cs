@@ -141,6 +141,10 @@ public class DepartmentMasterTests
     {
         await SignIn("42");
         Assert.Contains("id=\"pnlNewDept\" class=\"popup\" style=\"display:none;\"", html);
+        // A name longer than the column fails: the user is told and keeps what was typed.
+        await PostBack("txtDept", new string('x', 101), "txtDescription", "Selling", "btnSaveDept", "Save");
+        Assert.Equal("Error In Saving Record.", Alert());
+        Assert.Contains("value=\"" + new string('x', 101) + "\" name=\"txtDept\"", html);
         await PostBack("txtDept", "Sales", "txtDescription", "Selling", "btnSaveDept", "Save");
         Assert.Equal("Record Saved Successfully.", Alert());
         Assert.Equal(new[] { "Sales" }, Names());
@@ -169,6 +173,10 @@ public class DepartmentMasterTests
         Assert.Contains("id=\"pnlUpdateDept\" class=\"popup\" style=\"display:block;\"", html);
         Assert.Contains("value=\"Sales\" name=\"txtUpdateDept\"", html);
         Assert.Matches("id=\"txtUpdateDesc\">\\s*about Sales</textarea>", html);
+        await PostBack("txtUpdateDept", new string('x', 101), "txtUpdateDesc", "Ads", "btnUpdateDept", "Update");
+        Assert.Equal("Error In Updating Record.", Alert());
+        Assert.Contains("id=\"pnlUpdateDept\" class=\"popup\" style=\"display:block;\"", html);
+        Assert.Contains("value=\"" + new string('x', 101) + "\" name=\"txtUpdateDept\"", html);
         await PostBack("txtUpdateDept", "Marketing", "txtUpdateDesc", "Ads", "btnUpdateDept", "Update");
         Assert.Equal("Record Updated Successfully.", Alert());
         Assert.Equal(new[] { "Marketing" }, Names());
