@@ -107,7 +107,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
         catch (Exception ex)
         {
-
+            ScriptManager.RegisterStartupScript(this.Page, typeof(Page), "UserMessage", "<script language=\"javascript\">alert('Error In Loading Records.'); </script>", false);
         }
         finally
         {
@@ -202,9 +202,8 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
                         clsFunction OClsFunction = new clsFunction();
                         DateTime objSysDate = System.DateTime.Now;
-                        // Two-digit year and a 12-hour clock with no AM/PM marker, so morning and
-                        // evening times look the same in the log.
-                        string strSysDate = objSysDate.ToString("MM/dd/yy hh:mm");
+                        // Two-digit year and a 24-hour clock.
+                        string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
 
                         OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentDelete), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentDelete), "Received");
 
@@ -397,7 +396,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
                 clsFunction OClsFunction = new clsFunction();
                 DateTime objSysDate = System.DateTime.Now;
-                string strSysDate = objSysDate.ToString("MM/dd/yy hh:mm");
+                string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
 
                 OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentSave), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentSave), "Received");
 
@@ -483,7 +482,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
                 clsFunction OClsFunction = new clsFunction();
                 DateTime objSysDate = System.DateTime.Now;
-                string strSysDate = objSysDate.ToString("MM/dd/yy hh:mm");
+                string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
 
                 OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentUpdate), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentUpdate), "Received");
 
