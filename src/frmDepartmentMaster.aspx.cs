@@ -169,7 +169,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             {
                 // The grid's DataKeys must hold the department id for each row on the current
                 // page. Only rows on the shown page are visited.
-                DeptId = Convert.ToInt32(gdvDepts.DataKeys[gvrow.RowIndex].Value.ToString());
+                DeptId = Convert.ToInt32(gdvDepts.DataKeys[gvrow.RowIndex].Value);
                 try
                 {
                     dbobj.dbManager.Open();
@@ -191,11 +191,11 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                         // newdeptid and stroperation keep their last value when an output is
                         // empty, so an entry can reuse a value from an earlier row in the same
                         // request.
-                        if (Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+                        if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
                         {
-                            newdeptid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()));
+                            newdeptid = Convert.ToInt32(dbobj.dbManager.Parameters[5].Value.ToString().Trim());
                         }
-                        if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) != "")
+                        if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() != "")
                         {
                             stroperation = dbobj.dbManager.Parameters[6].Value.ToString().Trim();
                         }
@@ -293,7 +293,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
     protected void gdvDepts_RowCommand(object sender, GridViewCommandEventArgs e)
     {
-        if (e.CommandName.ToString().Trim() == "View")
+        if (e.CommandName.Trim() == "View")
         {
             int DeptId = Convert.ToInt32(e.CommandArgument);
             // Kept in ViewState so the update postback knows which department the popup was opened
@@ -385,11 +385,11 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() == "1")
             {
 
-                if (Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+                if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
                 {
-                    newdeptid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()));
+                    newdeptid = Convert.ToInt32(dbobj.dbManager.Parameters[5].Value.ToString().Trim());
                 }
-                if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) != "")
+                if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() != "")
                 {
                     stroperation = dbobj.dbManager.Parameters[6].Value.ToString().Trim();
                 }
@@ -471,11 +471,11 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
 
             if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() == "1")
             {
-                if (Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+                if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
                 {
-                    newdeptid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()));
+                    newdeptid = Convert.ToInt32(dbobj.dbManager.Parameters[5].Value.ToString().Trim());
                 }
-                if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) != "")
+                if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() != "")
                 {
                     stroperation = dbobj.dbManager.Parameters[6].Value.ToString().Trim();
                 }
