@@ -55,7 +55,6 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             // comes back empty.
             gdvDepts.DataSource = null;
             gdvDepts.DataBind();
-            DataSet ds = new DataSet();
             dbobj.dbManager.Open();
             // The procedure always takes these seven parameters. Values the flag does not use are
             // still passed as placeholders.
@@ -69,7 +68,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             dbobj.dbManager.AddParameters(4, "@ResultId", "inoutparam", "Output", 150);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
             dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
-            ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbDeptMaster");
+            DataSet ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbDeptMaster");
 
 
             //Add sorting based on sortexpression and direction
@@ -78,8 +77,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             {
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    DataView view = new DataView();
-                    view = ds.Tables[0].DefaultView;
+                    DataView view = ds.Tables[0].DefaultView;
 
                     if (sortExp != string.Empty)
                     {
@@ -201,9 +199,8 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                         }
 
                         clsFunction OClsFunction = new clsFunction();
-                        DateTime objSysDate = System.DateTime.Now;
                         // Two-digit year and a 24-hour clock.
-                        string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
+                        string strSysDate = DateTime.Now.ToString("MM/dd/yy HH:mm");
 
                         OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentDelete), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentDelete), "Received");
 
@@ -319,7 +316,6 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
     {
         try
         {
-            DataSet ds = new DataSet();
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 3, "Input");
@@ -329,7 +325,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
             dbobj.dbManager.AddParameters(4, "@ResultId", "inoutparam", "Output", 150);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
             dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
-            ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbDeptMaster");
+            DataSet ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbDeptMaster");
             if (ds.Tables.Count != 0)
             {
                 if (ds.Tables[0].Rows.Count > 0)
@@ -395,8 +391,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                 }
 
                 clsFunction OClsFunction = new clsFunction();
-                DateTime objSysDate = System.DateTime.Now;
-                string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
+                string strSysDate = DateTime.Now.ToString("MM/dd/yy HH:mm");
 
                 OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentSave), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentSave), "Received");
 
@@ -481,8 +476,7 @@ public partial class MasterForms_frmDepartmentMaster : System.Web.UI.Page
                 }
 
                 clsFunction OClsFunction = new clsFunction();
-                DateTime objSysDate = System.DateTime.Now;
-                string strSysDate = objSysDate.ToString("MM/dd/yy HH:mm");
+                string strSysDate = DateTime.Now.ToString("MM/dd/yy HH:mm");
 
                 OClsFunction.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strSysDate, Convert.ToInt32(clsFunction.eActionCategory.DepartmentUpdate), newdeptid, stroperation, Convert.ToInt32(clsFunction.eActionComment.DepartmentUpdate), "Received");
 
